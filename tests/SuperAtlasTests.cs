@@ -99,10 +99,10 @@ public class SuperAtlasTests : IDisposable
 	{
 		Assert.Equal("invalid arguments to method: SuperAtlas.FillSprite|invalid arguments to method: SuperAtlas.FillSprite|"
 			+ "bad argument #2: UnityEngine.UI.Image expected|invalid arguments to method: SuperAtlas.RequestPic|"
-			+ "no SuperAtlas object to call the method on: call it with ':'", Run(Atlas(4, 64) + @"
+			+ "no SuperAtlas object to call the method on: call it with ':'|bad argument #4: function expected", Run(Atlas(4, 64) + @"
 			local function e(...) return select(2, pcall(...)) end
 			return table.concat({ e(a.FillSprite, a, image, 'x', 'y'), e(a.FillSprite, a, 1, 'x', 'y', nil), e(a.FillSprite, a, r, 'x'),
-				e(a.RequestPic, a), e(a.RequestPic, '16.png', r) }, '|')"));
+				e(a.RequestPic, a), e(a.RequestPic, '16.png', r), e(a.RequestPic, a, '16.png', r, 1) }, '|')"));
 	}
 
 	[Fact]
