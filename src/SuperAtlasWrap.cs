@@ -230,11 +230,11 @@ public class SuperAtlasWrap
 		else if (count == 5 && LuaScriptMgr.CheckTypes(L, 2, typeof(UnityEngine.SpriteRenderer), typeof(string), typeof(string), typeof(LuaFunction)))
 		{
 			SuperAtlas obj = (SuperAtlas)LuaScriptMgr.GetNetObjectSelf(L, 1, "SuperAtlas");
-			UnityEngine.SpriteRenderer imageSriteRenderer = (UnityEngine.SpriteRenderer)LuaScriptMgr.GetLuaObject(L, 2);
+			UnityEngine.SpriteRenderer imageSpriteRenderer = (UnityEngine.SpriteRenderer)LuaScriptMgr.GetLuaObject(L, 2);
 			string resUrl = LuaScriptMgr.GetString(L, 3);
 			string notFindResPath = LuaScriptMgr.GetString(L, 4);
 			LuaFunction cbFromUrl = LuaScriptMgr.ToLuaFunction(L, 5);
-			obj.FillSprite(imageSriteRenderer, resUrl, notFindResPath, cbFromUrl);
+			obj.FillSprite(imageSpriteRenderer, resUrl, notFindResPath, cbFromUrl);
 			return 0;
 		}
 		else
