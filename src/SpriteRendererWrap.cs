@@ -522,8 +522,7 @@ public class SpriteRendererWrap
 		// The "as" cast makes any non-Unity value null, so such values compare equal to nil.
 		UnityEngine.Object obj1 = LuaScriptMgr.GetLuaObject(L, 1) as UnityEngine.Object;
 		UnityEngine.Object obj2 = LuaScriptMgr.GetLuaObject(L, 2) as UnityEngine.Object;
-		bool o = obj1 == obj2;
-		LuaScriptMgr.Push(L, o);
+		LuaScriptMgr.Push(L, obj1 == obj2);
 		return 1;
 	}
 }

@@ -138,10 +138,9 @@ public class SuperAtlasWrap
 		string name = LuaScriptMgr.GetLuaString(L, 1);
 		int maxPicCount = (int)LuaScriptMgr.GetNumber(L, 2);
 		int width = (int)LuaScriptMgr.GetNumber(L, 3);
-		SuperAtlas o = SuperAtlas.CreateAtlas(name, maxPicCount, width);
 		// PushObject is used rather than Push, so Lua gets a userdata bound to the SuperAtlas
 		// library.
-		LuaScriptMgr.PushObject(L, o);
+		LuaScriptMgr.PushObject(L, SuperAtlas.CreateAtlas(name, maxPicCount, width));
 		return 1;
 	}
 
@@ -162,8 +161,7 @@ public class SuperAtlasWrap
 		LuaScriptMgr.CheckArgsCount(L, 2);
 		SuperAtlas obj = (SuperAtlas)LuaScriptMgr.GetNetObjectSelf(L, 1, "SuperAtlas");
 		string key = LuaScriptMgr.GetLuaString(L, 2);
-		UnityEngine.Sprite o = obj.GetSprite(key);
-		LuaScriptMgr.Push(L, o);
+		LuaScriptMgr.Push(L, obj.GetSprite(key));
 		return 1;
 	}
 
@@ -173,8 +171,7 @@ public class SuperAtlasWrap
 		LuaScriptMgr.CheckArgsCount(L, 2);
 		SuperAtlas obj = (SuperAtlas)LuaScriptMgr.GetNetObjectSelf(L, 1, "SuperAtlas");
 		string notFindResUrl = LuaScriptMgr.GetLuaString(L, 2);
-		UnityEngine.Sprite o = obj.AddTextureToPack(notFindResUrl);
-		LuaScriptMgr.Push(L, o);
+		LuaScriptMgr.Push(L, obj.AddTextureToPack(notFindResUrl));
 		return 1;
 	}
 
